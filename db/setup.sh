@@ -2,7 +2,7 @@
 # MariaDB：没有就安装，启动，建库 pos 与用户 pos/pos（可建库，供测试用），第一次时载入 db/schema.sql。
 set -e
 cd "$(dirname "$0")"
-if ! command -v mariadbd >/dev/null 2>&1; then
+if ! dpkg -s mariadb-server >/dev/null 2>&1; then
     apt-get update
     DEBIAN_FRONTEND=noninteractive apt-get install -y mariadb-server
 fi
