@@ -11,6 +11,7 @@ namespace InvoicePlatform
     {
         private const string Pending = "待开未过期";
         private const string Issued = "已开具";
+        private const string Voided = "已作废";
 
         private readonly HttpListener listener = new HttpListener();
         private readonly string secret;
@@ -110,7 +111,7 @@ namespace InvoicePlatform
         private (int, JObject) WaitIssue(JObject req)
         {
             List<JObject> same = OfOrder(req).ToList();
-            if (same.Any(i => (string)i["invoiceStatus"] != Pending && (string)i["invoiceStatus"] != "已作废"))
+            if (same.Any(i => (string)i["invoiceStatus"] != Pending && (string)i["invoiceStatus"] != Voided))
             {
                 return Refuse(409, "该订单已开票:" + req["outTraceNo"]);
             }
@@ -148,7 +149,7 @@ namespace InvoicePlatform
             {
                 return Refuse(404, "没有待开发票:" + req["outTraceNo"]);
             }
-            invoice["invoiceStatus"] = "已作废";
+            invoice["invoiceStatus"] = Voided;
             return (200, new JObject { ["returnMsg"] = "作废成功" });
         }
 
@@ -157,8 +158,7 @@ namespace InvoicePlatform
         /// </summary>
         private (int, JObject) Issue(JObject req)
         {
-            JObject original = invoices.FirstOrDefault(i => (string)req["issueType"] == "1"
-                && (string)i["vendorNo"] == (string)req["vendorNo"] && (string)i["invoiceStatus"] == Issued
+            JObject original = (string)req["issueType"] != "1" ? null : invoices.FirstOrDefault(i => (string)i["vendorNo"] == (string)req["vendorNo"] && (string)i["invoiceStatus"] == Issued
                 && (string)i["invoiceCode"] == (string)req.SelectToken("readInvoice.originalInvoiceCode")
                 && (string)i["invoiceNo"] == (string)req.SelectToken("readInvoice.originalInvoiceNo"));
             if (original == null)

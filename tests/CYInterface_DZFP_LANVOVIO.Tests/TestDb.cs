@@ -19,7 +19,7 @@ namespace CYInterface_DZFP_LANVOVIO.Tests
             {
                 dir = Path.GetDirectoryName(dir);
             }
-            MySqlConnectionStringBuilder conn = new MySqlConnectionStringBuilder(Environment.GetEnvironmentVariable("POS_DB") ?? "Server=127.0.0.1;Database=pos;User ID=pos;Password=pos");
+            MySqlConnectionStringBuilder conn = new MySqlConnectionStringBuilder(DbHelper.ConnectionString);
             conn.Database = "pos_test";
             DbHelper.Execute("DROP DATABASE IF EXISTS pos_test; CREATE DATABASE pos_test CHARACTER SET utf8mb4; USE pos_test;"
                 + File.ReadAllText(Path.Combine(dir, "db", "schema.sql")), null);

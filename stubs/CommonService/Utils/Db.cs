@@ -11,6 +11,11 @@ namespace CommonService.Utils.Db
     {
         public const string ParamPrefix = "@";
 
+        internal static string ConnectionString
+        {
+            get { return Environment.GetEnvironmentVariable("POS_DB") ?? "Server=127.0.0.1;Database=pos;User ID=pos;Password=pos"; }
+        }
+
         /// <summary>
         /// 执行查询；param 的每个属性按 @属性名 绑定为参数。
         /// </summary>
@@ -35,7 +40,7 @@ namespace CommonService.Utils.Db
 
         private static MySqlConnection Open()
         {
-            MySqlConnection conn = new MySqlConnection(Environment.GetEnvironmentVariable("POS_DB") ?? "Server=127.0.0.1;Database=pos;User ID=pos;Password=pos");
+            MySqlConnection conn = new MySqlConnection(ConnectionString);
             conn.Open();
             return conn;
         }
