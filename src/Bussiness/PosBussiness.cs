@@ -399,9 +399,9 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                         reqCI.readInvoice.originalInvoiceCode = invoiceInfo.invoiceCode;
                         reqCI.readInvoice.originalInvoiceNo = invoiceInfo.invoiceNo;
                         reqCI.readInvoice.specialRedInvoiceFlag = "0";//冲红时必填项 0表示是按清单冲红，1表示是按整张发票冲红
-                        // This is the same number the status query used, "CY" plus OrderNo_old, so
-                        // the reversal refers to the original order.
-                        reqCI.outTraceNo = "CY" + req.OrderNo_old;//编写规则：CY+订单号
+                        // This is the same number the status query used, "CY" plus OrderNo_old (or
+                        // OrderNo when that is empty), so the reversal refers to the queried order.
+                        reqCI.outTraceNo = req_PQueryInvoice.outTraceNo;//编写规则：CY+订单号
                         //合计含税金额(税价合计)
                         reqCI.totalAmount = invoiceInfo.totalAmount;
                         //合计税额
@@ -439,20 +439,20 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                         res_json = string.Empty;
                         // The "10" and "20" prefixes keep the issue and void rows apart from the
                         // query row that shares the base id.
-                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUE", reqStr.Replace(" ", ""), "", "", "", -1, "10" + consf_tra_id);
+                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUE", reqStrData.Replace(" ", ""), "", "", "", -1, "10" + consf_tra_id);
                         if (WebUtils.Trans(dukeParam.Url + "v2/invoice/issue", reqStrData, token, ref res_json) && !string.IsNullOrEmpty(res_json))        //处理返回结果
                         {
                             res = new R_GETQRCODEURL();
                             // The response replaces the query result, so InvoiceStatus and
                             // invoiceList now reflect the reversal response.
                             res = JsonHelper.FromJson<R_GETQRCODEURL>(res_json);
-                            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUE", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, "10" + consf_tra_id);
+                            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUE", reqStrData.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, "10" + consf_tra_id);
                             flag = true;
                         }
                         else
                         {
                             msg = ErrorMsg.E2002("电子发票冲红失败:" + reqCI.outTraceNo);
-                            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUE", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, "10" + consf_tra_id);
+                            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUE", reqStrData.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, "10" + consf_tra_id);
                             return false;
                         }
                         #endregion
@@ -469,7 +469,7 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                 {
                     #region 待开发票作废
                     req_PQueryInvoice = new P_QueryInvoice();
-                    req_PQueryInvoice.outTraceNo = "CY" + req.OrderNo_old;
+                    req_PQueryInvoice.outTraceNo = "CY" + (string.IsNullOrEmpty(req.OrderNo_old) ? req.OrderNo : req.OrderNo_old);
                     req_PQueryInvoice.vendorNo = dukeParam.Val1;
                     reqStr = JsonHelper.ToJson(req_PQueryInvoice);
                     LogHelper.Info("待开发票作废reqStr:" + JsonHelper.ToJson(req_PQueryInvoice), "");

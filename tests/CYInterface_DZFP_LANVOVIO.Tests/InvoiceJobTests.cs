@@ -102,6 +102,12 @@ namespace CYInterface_DZFP_LANVOVIO.Tests
             Assert.Equal("已开具", General("ISSUE", "R4", "Q4").InvoiceStatus);
 
             Assert.Equal("已冲红", General("QUERYINVOICE", "Q4").InvoiceStatus);
+
+            // 没有原单号时按本单号查询，红票也记在本单号下
+            Claim(PendingInvoice("Q7"));
+            General("ISSUE", "Q7");
+            string sent = (string)TestDb.Select("SELECT REQDATA FROM POS_INTERFACE_LOG WHERE ORDERNO = @orderNo AND INTERFACENAME = @name AND STATUS = 1", new { orderNo = "Q7", name = "星联发票接口：ISSUE" }).Rows[0]["REQDATA"];
+            Assert.Contains("\"outTraceNo\":\"CYQ7\"", sent);
         }
 
         [Fact]
@@ -112,6 +118,10 @@ namespace CYInterface_DZFP_LANVOVIO.Tests
             General("ISSUE", "R5", "Q5");
 
             Assert.Equal("已作废", General("QUERYINVOICE", "Q5").InvoiceStatus);
+
+            PendingInvoice("Q8");
+            General("ISSUE", "Q8");
+            Assert.Equal("已作废", General("QUERYINVOICE", "Q8").InvoiceStatus);
         }
 
         [Fact]
