@@ -124,6 +124,7 @@ namespace CYInterface_DZFP_LANVOVIO.DBProc
             }
             catch (Exception ex)
             {
+                msgInfo = ErrorMsg.E2002("GetTicketInfo_POS_ORDER 异常：" + ex.Message);
                 CommonService.LogHelper.Info("GetTicketInfo_POS_ORDER 异常：" + ex.Message, "");
                 return false;
             }
@@ -151,6 +152,7 @@ namespace CYInterface_DZFP_LANVOVIO.DBProc
                 }
             } catch (Exception ex)
             {
+                msgInfo = ErrorMsg.E2002("GetTicketInfo_ORDER_PAY异常：" + ex.Message);
                 CommonService.LogHelper.Info("GetTicketInfo_ORDER_PAY异常：" + ex.Message, "");
                 return false;
             }
@@ -203,6 +205,7 @@ namespace CYInterface_DZFP_LANVOVIO.DBProc
                 }
             }catch (Exception ex)
             {
+                msgInfo = ErrorMsg.E2002("GetTicketInfo_ORDER_ITEM异常：" + ex.Message);
                 CommonService.LogHelper.Info("GetTicketInfo_ORDER_ITEM异常：" + ex.Message, "");
                 return false;
             }
@@ -281,6 +284,7 @@ namespace CYInterface_DZFP_LANVOVIO.DBProc
             }
             catch (Exception ex)
             {
+                msgInfo = ErrorMsg.E2002("GetTicketInfo异常：" + ex.Message);
                 CommonService.LogHelper.Info("GetTicketInfo异常：" + ex.Message, "");
                 return false;
             }
