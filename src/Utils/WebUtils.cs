@@ -77,9 +77,13 @@ namespace CYInterface_DZFP_LANVOVIO.Utils
                     reqStream.Write(postBytes, 0, postBytes.Length);
                 }
 
-                string result = new StreamReader(request.GetResponse().GetResponseStream()).ReadToEnd().Trim();
-                response = result;
-                return true;
+                using (WebResponse webResponse = request.GetResponse())
+                using (StreamReader reader = new StreamReader(webResponse.GetResponseStream()))
+                {
+                    string result = reader.ReadToEnd().Trim();
+                    response = result;
+                    return true;
+                }
 
             }
             catch (WebException)
@@ -107,9 +111,13 @@ namespace CYInterface_DZFP_LANVOVIO.Utils
                         reqStream.Write(postBytes, 0, postBytes.Length);
                     }
 
-                    string result = new StreamReader(request.GetResponse().GetResponseStream()).ReadToEnd().Trim();
-                    response = result;
-                    return true;
+                    using (WebResponse webResponse = request.GetResponse())
+                    using (StreamReader reader = new StreamReader(webResponse.GetResponseStream()))
+                    {
+                        string result = reader.ReadToEnd().Trim();
+                        response = result;
+                        return true;
+                    }
                 }
                 catch (WebException wExx)
                 {
