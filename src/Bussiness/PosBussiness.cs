@@ -468,8 +468,9 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                 else if (res.InvoiceStatus.Equals("待开未过期"))
                 {
                     #region 待开发票作废
+                    string outTraceNo = req_PQueryInvoice.outTraceNo;
                     req_PQueryInvoice = new P_QueryInvoice();
-                    req_PQueryInvoice.outTraceNo = "CY" + (string.IsNullOrEmpty(req.OrderNo_old) ? req.OrderNo : req.OrderNo_old);
+                    req_PQueryInvoice.outTraceNo = outTraceNo;
                     req_PQueryInvoice.vendorNo = dukeParam.Val1;
                     reqStr = JsonHelper.ToJson(req_PQueryInvoice);
                     LogHelper.Info("待开发票作废reqStr:" + JsonHelper.ToJson(req_PQueryInvoice), "");
