@@ -29,21 +29,21 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
             string[] name = new string[] { "Url" };
             string reqStr = JsonHelper.ToJson(req, false, name);
             
-            string IpAndPostSuffix = string.Empty;
+            string res_json = string.Empty;
 
-            if(WebUtils.PostTrans_Json(req.Url + "api/oauth/token", reqStr, "", ref IpAndPostSuffix))
+            if(WebUtils.PostTrans_Json(req.Url + "api/oauth/token", reqStr, "", ref res_json))
             {
                 R_GetToken res = new R_GetToken(); 
-                // After the call this holds the response body. On failure it holds the error text
+                // After the call res_json holds the response body. On failure it holds the error text
                 // used in msg.
-                JObject jobj = JObject.Parse(IpAndPostSuffix);
+                JObject jobj = JObject.Parse(res_json);
                 // Throws if the response has no access_token, because the indexer returns null.
                 token = jobj["access_token"].ToString();
                 flag = true;
             }
             else
             {
-                msg = ErrorMsg.E2002("接口调用失败:" + IpAndPostSuffix);
+                msg = ErrorMsg.E2002("接口调用失败:" + res_json);
                 return false;
             }
 
@@ -63,19 +63,19 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
             // Id 809 selects this interface's configuration row. Every method here overwrites the
             // caller's value.
             req.interfaceId = "809";
-            InterfaceParam dukeParam;
+            InterfaceParam interfaceParam;
 
-            flag = PosDBProc.GetInterfaceParam(req.interfaceId, out dukeParam, out msgId);
+            flag = PosDBProc.GetInterfaceParam(req.interfaceId, out interfaceParam, out msgId);
             if (!flag)
             {
                 msg = ErrorMsg.E2002(msgId);
                 return false;
             }
             P_GetToken reqToken = new P_GetToken();
-            reqToken.Url = dukeParam.Url;
+            reqToken.Url = interfaceParam.Url;
             reqToken.Client_id = "CY";
             reqToken.Grant_type = "client_credentials";
-            reqToken.Client_secret = dukeParam.Val8;
+            reqToken.Client_secret = interfaceParam.Val8;
             string token = "";
             // A fresh token is requested on every call. None is cached.
             flag=GetToken(reqToken,out token, out msg);
@@ -89,21 +89,21 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
             // from configuration and overwrite anything it set.
             if (PosDBProc.GetTicketInfo(req.OrderNo,-1, req.ddly, ref reqCreateInvoice, out msg))
             {
-                reqCreateInvoice.terminalId = dukeParam.Appkey;
+                reqCreateInvoice.terminalId = interfaceParam.Appkey;
                 //税务登记号
-                reqCreateInvoice.vendorNo = dukeParam.Val1;
+                reqCreateInvoice.vendorNo = interfaceParam.Val1;
                 //商家名称
-                reqCreateInvoice.vendor = dukeParam.Val2;
+                reqCreateInvoice.vendor = interfaceParam.Val2;
                 //商家地址
-                reqCreateInvoice.venAddrTel = dukeParam.Val3;
+                reqCreateInvoice.venAddrTel = interfaceParam.Val3;
                 //商家账户
-                reqCreateInvoice.venBnkNo = dukeParam.Val4;
+                reqCreateInvoice.venBnkNo = interfaceParam.Val4;
                 //收款人
-                reqCreateInvoice.payee = dukeParam.Val5;
+                reqCreateInvoice.payee = interfaceParam.Val5;
                 //复合人
-                reqCreateInvoice.checker = dukeParam.Val6;
+                reqCreateInvoice.checker = interfaceParam.Val6;
                 //开票人
-                reqCreateInvoice.issuer = dukeParam.Val7;
+                reqCreateInvoice.issuer = interfaceParam.Val7;
                 //业务系统
                 reqCreateInvoice.businessSystem = "CY";
 
@@ -120,10 +120,10 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
             string res_json = string.Empty;
             // One id ties the pending log row (status -1) to its final row (status 1), so both
             // rows describe the same call.
-            string consf_tra_id = Guid.NewGuid().ToString("N");
+            string tra_id = Guid.NewGuid().ToString("N");
             // Logged before the call, so the attempt is recorded even if the call throws.
-            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：GETQRCODEURL", reqStr.Replace(" ", ""), "", "", "", -1, consf_tra_id);
-            if (WebUtils.Trans(dukeParam.Url+"v2/invoice/wait-issue", reqStr, token, ref res_json)&&!string.IsNullOrEmpty(res_json))
+            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：GETQRCODEURL", reqStr.Replace(" ", ""), "", "", "", -1, tra_id);
+            if (WebUtils.Trans(interfaceParam.Url+"v2/invoice/wait-issue", reqStr, token, ref res_json)&&!string.IsNullOrEmpty(res_json))
             {
                 R_Invoice r = new R_Invoice();
                 // Only these four fields are mapped. InvoiceStatus stays null here.
@@ -133,13 +133,13 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                 res.QrCodeUrl = r.qrCodeUrl;
                 res.Trade_no = r.transactionId;
                 res.ExpirationDate = r.expirationDate;
-                CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：GETQRCODEURL", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, consf_tra_id);
+                CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：GETQRCODEURL", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, tra_id);
                 flag = true;
             }
             else
             {
                 msg = ErrorMsg.E2002("获取二维码失败:" + reqCreateInvoice.outTraceNo);
-                CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：GETQRCODEURL", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, consf_tra_id);
+                CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：GETQRCODEURL", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, tra_id);
                 return false;
             }
             return flag;
@@ -153,19 +153,19 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
             msg = null;
             string msgId = string.Empty;
             res = null;
-            InterfaceParam dukeParam=null;
+            InterfaceParam interfaceParam=null;
             req.interfaceId = "809"; 
-            bool flag = PosDBProc.GetInterfaceParam(req.interfaceId, out dukeParam, out msgId);
+            bool flag = PosDBProc.GetInterfaceParam(req.interfaceId, out interfaceParam, out msgId);
             if (!flag)
             {
                 msg = ErrorMsg.E2002(msgId);
                 return false;
             }
             P_GetToken reqToken = new P_GetToken();
-            reqToken.Url = dukeParam.Url;
+            reqToken.Url = interfaceParam.Url;
             reqToken.Client_id = "CY";
             reqToken.Grant_type = "client_credentials";
-            reqToken.Client_secret = dukeParam.Val8;
+            reqToken.Client_secret = interfaceParam.Val8;
             string token = "";
             flag = GetToken(reqToken, out token, out msg);
             if (!flag)
@@ -185,14 +185,14 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                 req_PQueryInvoice.outTraceNo = "CY" + req.OrderNo_old;
             }
 
-            req_PQueryInvoice.vendorNo = dukeParam.Val1;
+            req_PQueryInvoice.vendorNo = interfaceParam.Val1;
             string reqStr = JsonHelper.ToJson(req_PQueryInvoice);
             LogHelper.Info("reqStr:" + JsonHelper.ToJson(req_PQueryInvoice), "");
 
             string res_json = string.Empty;
-            string consf_tra_id = Guid.NewGuid().ToString("N");
-            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：QUERYINVOICE", reqStr.Replace(" ", ""), "", "", "", -1, consf_tra_id);
-            if (WebUtils.Trans(dukeParam.Url + "v2/invoice/query", reqStr, token, ref res_json) && !string.IsNullOrEmpty(res_json))
+            string tra_id = Guid.NewGuid().ToString("N");
+            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：QUERYINVOICE", reqStr.Replace(" ", ""), "", "", "", -1, tra_id);
+            if (WebUtils.Trans(interfaceParam.Url + "v2/invoice/query", reqStr, token, ref res_json) && !string.IsNullOrEmpty(res_json))
             {
                 R_QueryInvoice resQueryInvoice = new R_QueryInvoice();
                 try
@@ -208,7 +208,7 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                         res.Trade_no = resQueryInvoice.invoiceList[0].transactionId;
                         res.ExpirationDate = resQueryInvoice.invoiceList[0].expirationDate;
                         res.InvoiceStatus = resQueryInvoice.invoiceList[0].invoiceStatus;
-                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：QUERYINVOICE", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, consf_tra_id);
+                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：QUERYINVOICE", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, tra_id);
                         flag = true;
                     }
                     else
@@ -216,7 +216,7 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                         msg = ErrorMsg.E2002("没有查到该发票:" + req_PQueryInvoice.outTraceNo);
                         // This row is keyed by the prefixed order number, unlike the other rows,
                         // which use req.OrderNo.
-                        CommonUtils.SaveIntetfaceInfo("1", req_PQueryInvoice.outTraceNo, req.interfaceId.ToString(), "星联发票接口：QUERYINVOICE", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, consf_tra_id);
+                        CommonUtils.SaveIntetfaceInfo("1", req_PQueryInvoice.outTraceNo, req.interfaceId.ToString(), "星联发票接口：QUERYINVOICE", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, tra_id);
                         return false;
                     }
                 }
@@ -230,7 +230,7 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
             else
             {
                 msg = ErrorMsg.E2002("调用失败:" + res_json);
-                CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：QUERYINVOICE", reqStr.Replace(" ", ""),res_json.Replace(" ", ""), "-1", "", 1, consf_tra_id);
+                CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：QUERYINVOICE", reqStr.Replace(" ", ""),res_json.Replace(" ", ""), "-1", "", 1, tra_id);
                 return false;
             }
             return flag;
@@ -245,19 +245,19 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
             msg = null;
             string msgId = string.Empty;
             res = null;
-            InterfaceParam dukeParam = null;
+            InterfaceParam interfaceParam = null;
             req.interfaceId = "809";
-            bool flag = PosDBProc.GetInterfaceParam(req.interfaceId, out dukeParam, out msgId);
+            bool flag = PosDBProc.GetInterfaceParam(req.interfaceId, out interfaceParam, out msgId);
             if (!flag)
             {
                 msg = ErrorMsg.E2002(msgId);
                 return false;
             }
             P_GetToken reqToken = new P_GetToken();
-            reqToken.Url = dukeParam.Url;
+            reqToken.Url = interfaceParam.Url;
             reqToken.Client_id = "CY";
             reqToken.Grant_type = "client_credentials";
-            reqToken.Client_secret = dukeParam.Val8;
+            reqToken.Client_secret = interfaceParam.Val8;
             string token = "";
             flag = GetToken(reqToken, out token, out msg);
             if (!flag)
@@ -266,32 +266,32 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
             }
             P_QueryInvoice req_PQueryInvoice = new P_QueryInvoice();
             req_PQueryInvoice.outTraceNo = req.OrderNo;
-            req_PQueryInvoice.vendorNo = dukeParam.Val1;
+            req_PQueryInvoice.vendorNo = interfaceParam.Val1;
             string reqStr = JsonHelper.ToJson(req_PQueryInvoice);
             LogHelper.Info("reqStr:" + JsonHelper.ToJson(req_PQueryInvoice), "");
 
             string res_json = string.Empty;
-            string consf_tra_id = Guid.NewGuid().ToString("N");
-            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：VOIDWAIT", reqStr.Replace(" ", ""), "", "", "", -1, consf_tra_id);
+            string tra_id = Guid.NewGuid().ToString("N");
+            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：VOIDWAIT", reqStr.Replace(" ", ""), "", "", "", -1, tra_id);
             // Success needs only a non-empty body. The body is logged but never inspected.
-            if (WebUtils.Trans(dukeParam.Url + "v2/invoice/void-wait", reqStr, token, ref res_json))
+            if (WebUtils.Trans(interfaceParam.Url + "v2/invoice/void-wait", reqStr, token, ref res_json))
             {
                 if (!string.IsNullOrEmpty(res_json))
                 {
-                    CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：VOIDWAIT", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, consf_tra_id);
+                    CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：VOIDWAIT", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, tra_id);
                     flag = true;
                 }
                 else
                 {
                     msg = ErrorMsg.E2002("待开发票作废失败:" + res_json);
-                    CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：VOIDWAIT", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, consf_tra_id);
+                    CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：VOIDWAIT", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, tra_id);
                     flag = false;
                 }
             }
             else
             {
                 msg = ErrorMsg.E2002("待开发票作废失败:" + res_json);
-                CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：VOIDWAIT", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, consf_tra_id);
+                CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：VOIDWAIT", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, tra_id);
                 flag = false;
             }
             return flag;
@@ -311,9 +311,9 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
             res = null;
             bool flag = false;
             req.interfaceId = "809";
-            InterfaceParam dukeParam;
+            InterfaceParam interfaceParam;
 
-            flag = PosDBProc.GetInterfaceParam(req.interfaceId, out dukeParam, out msgId);
+            flag = PosDBProc.GetInterfaceParam(req.interfaceId, out interfaceParam, out msgId);
             if (!flag)
             {
                 msg = ErrorMsg.E2002(msgId);
@@ -321,10 +321,10 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
             }
 
             P_GetToken reqToken = new P_GetToken();
-            reqToken.Url = dukeParam.Url;
+            reqToken.Url = interfaceParam.Url;
             reqToken.Client_id = "CY";
             reqToken.Grant_type = "client_credentials";
-            reqToken.Client_secret = dukeParam.Val8;
+            reqToken.Client_secret = interfaceParam.Val8;
             string token = "";
             flag = GetToken(reqToken, out token, out msg);
             if (!flag)
@@ -342,14 +342,14 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                 req_PQueryInvoice.outTraceNo = "CY" + req.OrderNo_old;
             }
 
-            req_PQueryInvoice.vendorNo = dukeParam.Val1;
+            req_PQueryInvoice.vendorNo = interfaceParam.Val1;
             string reqStr = JsonHelper.ToJson(req_PQueryInvoice);
             LogHelper.Info("查询开票状态reqStr:" + JsonHelper.ToJson(req_PQueryInvoice), "");
 
             string res_json = string.Empty;
-            string consf_tra_id = Guid.NewGuid().ToString("N");
-            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUEQUERY", reqStr.Replace(" ", ""), "", "", "", -1, consf_tra_id);
-            bool bl = WebUtils.Trans(dukeParam.Url + "v2/invoice/query", reqStr, token, ref res_json);
+            string tra_id = Guid.NewGuid().ToString("N");
+            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUEQUERY", reqStr.Replace(" ", ""), "", "", "", -1, tra_id);
+            bool bl = WebUtils.Trans(interfaceParam.Url + "v2/invoice/query", reqStr, token, ref res_json);
             // Reset so that a failed query, an empty list or a parse error all fall through to the
             // "no invoice" branch below.
             flag = false;
@@ -368,7 +368,7 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                         // details again.
                         res.invoiceList = res_json;
                         res.InvoiceStatus = resQueryInvoice.invoiceList[0].invoiceStatus;
-                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUEQUERY", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, consf_tra_id);
+                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUEQUERY", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, tra_id);
                         flag = true;
                     }
                 }
@@ -417,21 +417,21 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                         reqCI.guestEmail = invoiceInfo.guestEmail;
                         reqCI.invoiceType = invoiceInfo.invoiceType;
                         //终端号
-                        reqCI.terminalId = dukeParam.Appkey;
+                        reqCI.terminalId = interfaceParam.Appkey;
                         //税务登记号
-                        reqCI.vendorNo = dukeParam.Val1;
+                        reqCI.vendorNo = interfaceParam.Val1;
                         //商家名称
-                        reqCI.vendor = dukeParam.Val2;
+                        reqCI.vendor = interfaceParam.Val2;
                         //商家地址
-                        reqCI.venAddrTel = dukeParam.Val3;
+                        reqCI.venAddrTel = interfaceParam.Val3;
                         //商家账户
-                        reqCI.venBnkNo = dukeParam.Val4;
+                        reqCI.venBnkNo = interfaceParam.Val4;
                         //收款人
-                        reqCI.payee = dukeParam.Val5;
+                        reqCI.payee = interfaceParam.Val5;
                         //复合人
-                        reqCI.checker = dukeParam.Val6;
+                        reqCI.checker = interfaceParam.Val6;
                         //开票人
-                        reqCI.issuer = dukeParam.Val7;
+                        reqCI.issuer = interfaceParam.Val7;
 
                         string reqStrData = JsonHelper.ToJson(reqCI);
                         LogHelper.Info("已开发票冲红reqStrData:" + JsonHelper.ToJson(reqCI), "");
@@ -439,20 +439,20 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                         res_json = string.Empty;
                         // The "10" and "20" prefixes keep the issue and void rows apart from the
                         // query row that shares the base id.
-                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUE", reqStrData.Replace(" ", ""), "", "", "", -1, "10" + consf_tra_id);
-                        if (WebUtils.Trans(dukeParam.Url + "v2/invoice/issue", reqStrData, token, ref res_json) && !string.IsNullOrEmpty(res_json))        //处理返回结果
+                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUE", reqStrData.Replace(" ", ""), "", "", "", -1, "10" + tra_id);
+                        if (WebUtils.Trans(interfaceParam.Url + "v2/invoice/issue", reqStrData, token, ref res_json) && !string.IsNullOrEmpty(res_json))        //处理返回结果
                         {
                             res = new R_GETQRCODEURL();
                             // The response replaces the query result, so InvoiceStatus and
                             // invoiceList now reflect the reversal response.
                             res = JsonHelper.FromJson<R_GETQRCODEURL>(res_json);
-                            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUE", reqStrData.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, "10" + consf_tra_id);
+                            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUE", reqStrData.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, "10" + tra_id);
                             flag = true;
                         }
                         else
                         {
                             msg = ErrorMsg.E2002("电子发票冲红失败:" + reqCI.outTraceNo);
-                            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUE", reqStrData.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, "10" + consf_tra_id);
+                            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUE", reqStrData.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, "10" + tra_id);
                             return false;
                         }
                         #endregion
@@ -471,21 +471,21 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                     string outTraceNo = req_PQueryInvoice.outTraceNo;
                     req_PQueryInvoice = new P_QueryInvoice();
                     req_PQueryInvoice.outTraceNo = outTraceNo;
-                    req_PQueryInvoice.vendorNo = dukeParam.Val1;
+                    req_PQueryInvoice.vendorNo = interfaceParam.Val1;
                     reqStr = JsonHelper.ToJson(req_PQueryInvoice);
                     LogHelper.Info("待开发票作废reqStr:" + JsonHelper.ToJson(req_PQueryInvoice), "");
 
                     res_json = string.Empty;
-                    CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：void-wait", reqStr.Replace(" ", ""), "", "", "", -1, "20" + consf_tra_id);
-                    if (WebUtils.Trans(dukeParam.Url + "v2/invoice/void-wait", reqStr, token, ref res_json) && !string.IsNullOrEmpty(res_json))
+                    CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：void-wait", reqStr.Replace(" ", ""), "", "", "", -1, "20" + tra_id);
+                    if (WebUtils.Trans(interfaceParam.Url + "v2/invoice/void-wait", reqStr, token, ref res_json) && !string.IsNullOrEmpty(res_json))
                     {
-                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：void-wait", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, "20" + consf_tra_id);
+                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：void-wait", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, "20" + tra_id);
                         flag = true;
                     }
                     else
                     {
                         msg = ErrorMsg.E2002("待开发票作废失败:" + res_json);
-                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：void-wait", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, "20" + consf_tra_id);
+                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：void-wait", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, "20" + tra_id);
                         flag = false;
                     }
                     #endregion

@@ -72,7 +72,7 @@ namespace CYInterface_DZFP_LANVOVIO.DBProc
             object param = null;
             msgInfo = null;
             int tatalMoney = 0;
-            int orderTatalMoney = -1;
+            int fdbh = -1;
             int kpMoney = 0;
             #region 查找主单
             try
@@ -87,9 +87,9 @@ namespace CYInterface_DZFP_LANVOVIO.DBProc
                     lOrderFromHis = false;
                     tatalMoney = DbUtils.GetMoney(dtOrder.Rows[0]["XSJE"]);
                     CommonService.LogHelper.Info("销售总金额：" + tatalMoney, "");
-                    // FDBH is kept in orderTatalMoney. It is later used as the SPXX filter and as
-                    // the external reference location.
-                    orderTatalMoney = DbUtils.GetInt(dtOrder.Rows[0]["FDBH"]);
+                    // The store number FDBH is later used as the SPXX filter and as the
+                    // external reference location.
+                    fdbh = DbUtils.GetInt(dtOrder.Rows[0]["FDBH"]);
                     // A zero or negative total is rejected here, which also keeps the ratio below
                     // from dividing by zero.
                     if (tatalMoney <= 0)
@@ -109,7 +109,7 @@ namespace CYInterface_DZFP_LANVOVIO.DBProc
                         lOrderFromHis = true;
                         tatalMoney = DbUtils.GetMoney(dtOrderTemp.Rows[0]["XSJE"]);
                         CommonService.LogHelper.Info("历史销售总金额：" + tatalMoney, "");
-                        orderTatalMoney = DbUtils.GetInt(dtOrderTemp.Rows[0]["FDBH"]);
+                        fdbh = DbUtils.GetInt(dtOrderTemp.Rows[0]["FDBH"]);
                         if (tatalMoney <= 0)
                         {
                             msgInfo = ErrorMsg.E2002("GetTicketInfo", @"该订单不允许开票", TipsMsg.GetTipInfo("20016"));
@@ -178,7 +178,7 @@ namespace CYInterface_DZFP_LANVOVIO.DBProc
                         int spId = DbUtils.GetInt(dtOrderItem.Rows[i]["SP_ID"]);
                         sbSql.Length = 0;
                         sbSql.Append(" select SPCODE,NAME,TAXRATE,LSLBS,TAXTEXT from SPXX S  where S.SP_ID = " + DbHelper.ParamPrefix + "SP_ID and FDBH = " + DbHelper.ParamPrefix + "FDBH");
-                        param = new { SP_ID = spId, FDBH = orderTatalMoney };
+                        param = new { SP_ID = spId, FDBH = fdbh };
                         DataTable dtSp = DbHelper.SelectAll(sbSql.ToString(), param);
                         // With no SPXX row the item is still added, with no code, name or tax
                         // rate, and it is then taxed at 0.
@@ -217,7 +217,7 @@ namespace CYInterface_DZFP_LANVOVIO.DBProc
             int saleMoneyTemp = 0;
             int totalTaxAmount = 0;
             double taxRate = 0;
-            int saleMoneyOld = 0;
+            int netAmount = 0;
             int taxAmount = 0;
             try
             {
@@ -244,9 +244,9 @@ namespace CYInterface_DZFP_LANVOVIO.DBProc
                         }
                         // The net amount is the gross divided by (1 + rate), with the rate as a
                         // decimal such as 0.06. For example, 1060 gives 1000 with tax of 60.
-                        saleMoneyOld = CommonUtils.RoundMoney((double)goods.saleMoney / (1 + taxRate));
-                        CommonUtils.RoundMoney((double)saleMoneyOld / goods.count);
-                        taxAmount = goods.saleMoney - saleMoneyOld;
+                        netAmount = CommonUtils.RoundMoney((double)goods.saleMoney / (1 + taxRate));
+                        CommonUtils.RoundMoney((double)netAmount / goods.count);
+                        taxAmount = goods.saleMoney - netAmount;
                         goods.taxAmount = ((double)taxAmount / 100).ToString();
                     }
                     else
@@ -261,12 +261,12 @@ namespace CYInterface_DZFP_LANVOVIO.DBProc
                         {
                             taxRate = 0;
                         }
-                        saleMoneyOld = CommonUtils.RoundMoney((double)goods.saleMoney / (1 + taxRate));
-                        CommonUtils.RoundMoney((double)saleMoneyOld / goods.count);
-                        taxAmount = goods.saleMoney - saleMoneyOld;
+                        netAmount = CommonUtils.RoundMoney((double)goods.saleMoney / (1 + taxRate));
+                        CommonUtils.RoundMoney((double)netAmount / goods.count);
+                        taxAmount = goods.saleMoney - netAmount;
                         goods.taxAmount = ((double)taxAmount/100).ToString();
                     }
-                    goods.amount = ((double)saleMoneyOld / 100).ToString();
+                    goods.amount = ((double)netAmount / 100).ToString();
                     totalTaxAmount = totalTaxAmount + taxAmount;
                 }
                 res.outTraceNo = "CY" + orderNo;
@@ -278,7 +278,7 @@ namespace CYInterface_DZFP_LANVOVIO.DBProc
                 res.remark = "";
                 res.skipRepeatFilter = true;
                 ExternalReference refferTmp = new ExternalReference();
-                refferTmp.location = orderTatalMoney.ToString();
+                refferTmp.location = fdbh.ToString();
                 refferTmp.reference = orderNo;
                 res.externalReferenceList.Add(refferTmp);
             }

@@ -137,14 +137,14 @@ namespace CYInterface_DZFP_LANVOVIO.Proc
             msgInfo = null;
             _Innner_Resp = new R_Innner_Resp();
             // This cast throws InvalidCastException if resObj does not derive from BaseResponse.
-            BaseResponse _CSB100_BaseResp = (BaseResponse)resObj;
+            BaseResponse baseResp = (BaseResponse)resObj;
             // 10000 is taken as communication success. Any other code is copied back with Status
             // "0".
-            if(_CSB100_BaseResp.return_code!=10000)
+            if(baseResp.return_code!=10000)
             {
                 _Innner_Resp.Status = "0";
-                _Innner_Resp.ReturnCode = _CSB100_BaseResp.return_code+"";
-                _Innner_Resp.ReturnMsg = _CSB100_BaseResp.return_msg;
+                _Innner_Resp.ReturnCode = baseResp.return_code+"";
+                _Innner_Resp.ReturnMsg = baseResp.return_msg;
             }
             else 
             {
@@ -157,19 +157,19 @@ namespace CYInterface_DZFP_LANVOVIO.Proc
                 if (retFlag == 3)
                 {
                     _Innner_Resp.Status = ((int)OrderState.OS_Waiting_Pay).ToString();
-                    _Innner_Resp.ReturnCode = _CSB100_BaseResp.return_code + "";
-                    _Innner_Resp.ReturnMsg = _CSB100_BaseResp.return_msg;
+                    _Innner_Resp.ReturnCode = baseResp.return_code + "";
+                    _Innner_Resp.ReturnMsg = baseResp.return_msg;
                 }
                 else if (retFlag == 2)
                 {
                     _Innner_Resp.Status = ((int)OrderState.OS_Failure).ToString();
-                    _Innner_Resp.ReturnCode = _CSB100_BaseResp.Error_code + "";
-                    _Innner_Resp.ReturnMsg = _CSB100_BaseResp.Error_msg;
+                    _Innner_Resp.ReturnCode = baseResp.Error_code + "";
+                    _Innner_Resp.ReturnMsg = baseResp.Error_msg;
                 }
                 else if (retFlag == 1)
                 {
-                    _Innner_Resp.ReturnCode = _CSB100_BaseResp.return_code + "";
-                    _Innner_Resp.ReturnMsg = _CSB100_BaseResp.return_msg;
+                    _Innner_Resp.ReturnCode = baseResp.return_code + "";
+                    _Innner_Resp.ReturnMsg = baseResp.return_msg;
                     _Innner_Resp.Status = ((int)OrderState.OS_Completed).ToString();
                     String payType = "";
 
