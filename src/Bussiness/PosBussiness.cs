@@ -13,8 +13,6 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
 {
     public class PosBussiness
     {
-        private static string respStr;
-
         /// <summary>
         /// Requests an access token with the client credentials grant. On success only access_token
         /// is read from the response. On a failed call msg carries the response text.
@@ -22,7 +20,6 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
         public static bool GetToken(P_GetToken req, out string token, out MsgInfo msg)
         {
             msg = null;
-            string msgId = string.Empty;
             token = string.Empty;
             bool flag = false;
             // Url is only the destination, so it is excluded from the serialized body.
@@ -33,7 +30,6 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
 
             if(WebUtils.PostTrans_Json(req.Url + "api/oauth/token", reqStr, "", ref res_json))
             {
-                R_GetToken res = new R_GetToken(); 
                 // After the call res_json holds the response body. On failure it holds the error text
                 // used in msg.
                 JObject jobj = JObject.Parse(res_json);
@@ -122,24 +118,23 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
             // rows describe the same call.
             string tra_id = Guid.NewGuid().ToString("N");
             // Logged before the call, so the attempt is recorded even if the call throws.
-            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：GETQRCODEURL", reqStr.Replace(" ", ""), "", "", "", -1, tra_id);
+            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：GETQRCODEURL", reqStr.Replace(" ", ""), "", "", "", -1, tra_id);
             if (WebUtils.Trans(interfaceParam.Url+"v2/invoice/wait-issue", reqStr, token, ref res_json)&&!string.IsNullOrEmpty(res_json))
             {
-                R_Invoice r = new R_Invoice();
                 // Only these four fields are mapped. InvoiceStatus stays null here.
-                r = JsonHelper.FromJson<R_Invoice>(res_json);
+                R_Invoice r = JsonHelper.FromJson<R_Invoice>(res_json);
                 res = new R_GETQRCODEURL();
                 res.Out_trade_no = r.outTraceNo;
                 res.QrCodeUrl = r.qrCodeUrl;
                 res.Trade_no = r.transactionId;
                 res.ExpirationDate = r.expirationDate;
-                CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：GETQRCODEURL", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, tra_id);
+                CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：GETQRCODEURL", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, tra_id);
                 flag = true;
             }
             else
             {
                 msg = ErrorMsg.E2002("获取二维码失败:" + reqCreateInvoice.outTraceNo);
-                CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：GETQRCODEURL", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, tra_id);
+                CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：GETQRCODEURL", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, tra_id);
                 return false;
             }
             return flag;
@@ -191,13 +186,12 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
 
             string res_json = string.Empty;
             string tra_id = Guid.NewGuid().ToString("N");
-            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：QUERYINVOICE", reqStr.Replace(" ", ""), "", "", "", -1, tra_id);
+            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：QUERYINVOICE", reqStr.Replace(" ", ""), "", "", "", -1, tra_id);
             if (WebUtils.Trans(interfaceParam.Url + "v2/invoice/query", reqStr, token, ref res_json) && !string.IsNullOrEmpty(res_json))
             {
-                R_QueryInvoice resQueryInvoice = new R_QueryInvoice();
                 try
                 {
-                    resQueryInvoice = JsonHelper.FromJson<R_QueryInvoice>(res_json);
+                    R_QueryInvoice resQueryInvoice = JsonHelper.FromJson<R_QueryInvoice>(res_json);
                     // A null invoiceList throws here and ends up as "返回参数异常".
                     LogHelper.Info("订单号：" + req_PQueryInvoice.outTraceNo + ",查到的发票数量：" + resQueryInvoice.invoiceList.Count, "");
                     if (resQueryInvoice.invoiceList.Count>0)
@@ -208,7 +202,7 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                         res.Trade_no = resQueryInvoice.invoiceList[0].transactionId;
                         res.ExpirationDate = resQueryInvoice.invoiceList[0].expirationDate;
                         res.InvoiceStatus = resQueryInvoice.invoiceList[0].invoiceStatus;
-                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：QUERYINVOICE", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, tra_id);
+                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：QUERYINVOICE", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, tra_id);
                         flag = true;
                     }
                     else
@@ -216,7 +210,7 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                         msg = ErrorMsg.E2002("没有查到该发票:" + req_PQueryInvoice.outTraceNo);
                         // This row is keyed by the prefixed order number, unlike the other rows,
                         // which use req.OrderNo.
-                        CommonUtils.SaveIntetfaceInfo("1", req_PQueryInvoice.outTraceNo, req.interfaceId.ToString(), "星联发票接口：QUERYINVOICE", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, tra_id);
+                        CommonUtils.SaveIntetfaceInfo("1", req_PQueryInvoice.outTraceNo, req.interfaceId, "星联发票接口：QUERYINVOICE", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, tra_id);
                         return false;
                     }
                 }
@@ -230,7 +224,7 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
             else
             {
                 msg = ErrorMsg.E2002("调用失败:" + res_json);
-                CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：QUERYINVOICE", reqStr.Replace(" ", ""),res_json.Replace(" ", ""), "-1", "", 1, tra_id);
+                CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：QUERYINVOICE", reqStr.Replace(" ", ""),res_json.Replace(" ", ""), "-1", "", 1, tra_id);
                 return false;
             }
             return flag;
@@ -272,26 +266,26 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
 
             string res_json = string.Empty;
             string tra_id = Guid.NewGuid().ToString("N");
-            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：VOIDWAIT", reqStr.Replace(" ", ""), "", "", "", -1, tra_id);
+            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：VOIDWAIT", reqStr.Replace(" ", ""), "", "", "", -1, tra_id);
             // Success needs only a non-empty body. The body is logged but never inspected.
             if (WebUtils.Trans(interfaceParam.Url + "v2/invoice/void-wait", reqStr, token, ref res_json))
             {
                 if (!string.IsNullOrEmpty(res_json))
                 {
-                    CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：VOIDWAIT", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, tra_id);
+                    CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：VOIDWAIT", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, tra_id);
                     flag = true;
                 }
                 else
                 {
                     msg = ErrorMsg.E2002("待开发票作废失败:" + res_json);
-                    CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：VOIDWAIT", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, tra_id);
+                    CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：VOIDWAIT", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, tra_id);
                     flag = false;
                 }
             }
             else
             {
                 msg = ErrorMsg.E2002("待开发票作废失败:" + res_json);
-                CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：VOIDWAIT", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, tra_id);
+                CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：VOIDWAIT", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, tra_id);
                 flag = false;
             }
             return flag;
@@ -348,17 +342,16 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
 
             string res_json = string.Empty;
             string tra_id = Guid.NewGuid().ToString("N");
-            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUEQUERY", reqStr.Replace(" ", ""), "", "", "", -1, tra_id);
+            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：ISSUEQUERY", reqStr.Replace(" ", ""), "", "", "", -1, tra_id);
             bool bl = WebUtils.Trans(interfaceParam.Url + "v2/invoice/query", reqStr, token, ref res_json);
             // Reset so that a failed query, an empty list or a parse error all fall through to the
             // "no invoice" branch below.
             flag = false;
             if (bl && !string.IsNullOrEmpty(res_json))
             {
-                R_QueryInvoice resQueryInvoice = new R_QueryInvoice();
                 try
                 {
-                    resQueryInvoice = JsonHelper.FromJson<R_QueryInvoice>(res_json);
+                    R_QueryInvoice resQueryInvoice = JsonHelper.FromJson<R_QueryInvoice>(res_json);
                     // Zero invoices leaves flag false, which the code below treats as never
                     // invoiced.
                     if (resQueryInvoice.invoiceList.Count > 0)
@@ -368,7 +361,7 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                         // details again.
                         res.invoiceList = res_json;
                         res.InvoiceStatus = resQueryInvoice.invoiceList[0].invoiceStatus;
-                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUEQUERY", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, tra_id);
+                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：ISSUEQUERY", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, tra_id);
                         flag = true;
                     }
                 }
@@ -385,12 +378,10 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                 // Equals throws if the service returned no status.
                 if (res.InvoiceStatus.Equals("已开具"))
                 {
-                    R_QueryInvoice resQueryInvoice = new R_QueryInvoice();
                     try
                     {
-                        resQueryInvoice = JsonHelper.FromJson< R_QueryInvoice>(res.invoiceList);
-                        InvoiceInfo invoiceInfo = new InvoiceInfo();
-                        invoiceInfo = resQueryInvoice.invoiceList[0];
+                        R_QueryInvoice resQueryInvoice = JsonHelper.FromJson< R_QueryInvoice>(res.invoiceList);
+                        InvoiceInfo invoiceInfo = resQueryInvoice.invoiceList[0];
                         #region 电子发票冲红
 
                         P_CreateInvoice reqCI = new P_CreateInvoice();
@@ -439,20 +430,19 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                         res_json = string.Empty;
                         // The "10" and "20" prefixes keep the issue and void rows apart from the
                         // query row that shares the base id.
-                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUE", reqStrData.Replace(" ", ""), "", "", "", -1, "10" + tra_id);
+                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：ISSUE", reqStrData.Replace(" ", ""), "", "", "", -1, "10" + tra_id);
                         if (WebUtils.Trans(interfaceParam.Url + "v2/invoice/issue", reqStrData, token, ref res_json) && !string.IsNullOrEmpty(res_json))        //处理返回结果
                         {
-                            res = new R_GETQRCODEURL();
                             // The response replaces the query result, so InvoiceStatus and
                             // invoiceList now reflect the reversal response.
                             res = JsonHelper.FromJson<R_GETQRCODEURL>(res_json);
-                            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUE", reqStrData.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, "10" + tra_id);
+                            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：ISSUE", reqStrData.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, "10" + tra_id);
                             flag = true;
                         }
                         else
                         {
                             msg = ErrorMsg.E2002("电子发票冲红失败:" + reqCI.outTraceNo);
-                            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：ISSUE", reqStrData.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, "10" + tra_id);
+                            CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：ISSUE", reqStrData.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, "10" + tra_id);
                             return false;
                         }
                         #endregion
@@ -468,24 +458,21 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                 else if (res.InvoiceStatus.Equals("待开未过期"))
                 {
                     #region 待开发票作废
-                    string outTraceNo = req_PQueryInvoice.outTraceNo;
-                    req_PQueryInvoice = new P_QueryInvoice();
-                    req_PQueryInvoice.outTraceNo = outTraceNo;
                     req_PQueryInvoice.vendorNo = interfaceParam.Val1;
                     reqStr = JsonHelper.ToJson(req_PQueryInvoice);
                     LogHelper.Info("待开发票作废reqStr:" + JsonHelper.ToJson(req_PQueryInvoice), "");
 
                     res_json = string.Empty;
-                    CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：void-wait", reqStr.Replace(" ", ""), "", "", "", -1, "20" + tra_id);
+                    CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：void-wait", reqStr.Replace(" ", ""), "", "", "", -1, "20" + tra_id);
                     if (WebUtils.Trans(interfaceParam.Url + "v2/invoice/void-wait", reqStr, token, ref res_json) && !string.IsNullOrEmpty(res_json))
                     {
-                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：void-wait", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, "20" + tra_id);
+                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：void-wait", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "", "", 1, "20" + tra_id);
                         flag = true;
                     }
                     else
                     {
                         msg = ErrorMsg.E2002("待开发票作废失败:" + res_json);
-                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId.ToString(), "星联发票接口：void-wait", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, "20" + tra_id);
+                        CommonUtils.SaveIntetfaceInfo("1", req.OrderNo, req.interfaceId, "星联发票接口：void-wait", reqStr.Replace(" ", ""), res_json.Replace(" ", ""), "-1", "", 1, "20" + tra_id);
                         flag = false;
                     }
                     #endregion

@@ -212,7 +212,7 @@ namespace CYInterface_DZFP_LANVOVIO.DBProc
             #endregion
             double allocateRate = 0;
             // Example: 8000 invoiceable out of a 10000 total gives 0.8, rounded to 4 decimals.
-            allocateRate = Math.Round((double)kpMoney / (double)tatalMoney, 4);
+            allocateRate = Math.Round((double)kpMoney / tatalMoney, 4);
             CommonService.LogHelper.Info("分摊比例：" + allocateRate, "");
             int saleMoneyTemp = 0;
             int totalTaxAmount = 0;
@@ -244,14 +244,14 @@ namespace CYInterface_DZFP_LANVOVIO.DBProc
                         }
                         // The net amount is the gross divided by (1 + rate), with the rate as a
                         // decimal such as 0.06. For example, 1060 gives 1000 with tax of 60.
-                        netAmount = CommonUtils.RoundMoney((double)goods.saleMoney / (1 + taxRate));
-                        CommonUtils.RoundMoney((double)netAmount / goods.count);
+                        netAmount = CommonUtils.RoundMoney(goods.saleMoney / (1 + taxRate));
+                        CommonUtils.RoundMoney(netAmount / goods.count);
                         taxAmount = goods.saleMoney - netAmount;
                         goods.taxAmount = ((double)taxAmount / 100).ToString();
                     }
                     else
                     {
-                        goods.saleMoney = CommonUtils.RoundMoney((double)goods.saleMoney * allocateRate);
+                        goods.saleMoney = CommonUtils.RoundMoney(goods.saleMoney * allocateRate);
                         saleMoneyTemp = saleMoneyTemp + goods.saleMoney;
                         if (!string.IsNullOrEmpty(goods.taxRate))
                         {
@@ -261,8 +261,8 @@ namespace CYInterface_DZFP_LANVOVIO.DBProc
                         {
                             taxRate = 0;
                         }
-                        netAmount = CommonUtils.RoundMoney((double)goods.saleMoney / (1 + taxRate));
-                        CommonUtils.RoundMoney((double)netAmount / goods.count);
+                        netAmount = CommonUtils.RoundMoney(goods.saleMoney / (1 + taxRate));
+                        CommonUtils.RoundMoney(netAmount / goods.count);
                         taxAmount = goods.saleMoney - netAmount;
                         goods.taxAmount = ((double)taxAmount/100).ToString();
                     }
@@ -304,7 +304,7 @@ namespace CYInterface_DZFP_LANVOVIO.DBProc
             param.Orderno = orderNo;
             param.PayCode = payCode;
             param.PosId = sktno;
-            param.ReceiptNo = jlbh.ToString();
+            param.ReceiptNo = jlbh;
             param.AppType = tradeType;
             param.BuyerCode = channelType;
             param.Guid = Guid.NewGuid().ToString("N");

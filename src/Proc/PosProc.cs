@@ -77,7 +77,7 @@ namespace CYInterface_DZFP_LANVOVIO.Proc
         {
             resObj = null;
             msgInfo = null;
-            R_GETQRCODEURL res = new R_GETQRCODEURL();
+            R_GETQRCODEURL res;
             bool bRes = PosBussiness.GETQRCODEURL(reqObj, out res, out msgInfo);
             if(bRes)
                 resObj = res;
@@ -88,7 +88,7 @@ namespace CYInterface_DZFP_LANVOVIO.Proc
         {
             resObj = null;
             msgInfo = null;
-            R_GETQRCODEURL res = new R_GETQRCODEURL();
+            R_GETQRCODEURL res;
             bool bRes = PosBussiness.QUERYINVOICE(reqObj, out res, out msgInfo);
             if (bRes)
             {
@@ -103,7 +103,7 @@ namespace CYInterface_DZFP_LANVOVIO.Proc
         {
             resObj = null;
             msgInfo = null;
-            R_GETQRCODEURL res = new R_GETQRCODEURL();
+            R_GETQRCODEURL res;
             bool bRes = PosBussiness.VOIDWAIT(reqObj, out res, out msgInfo);
             if (bRes)
                 resObj = res;
@@ -114,7 +114,7 @@ namespace CYInterface_DZFP_LANVOVIO.Proc
         {
             resObj = null;
             msgInfo = null;
-            R_GETQRCODEURL res = new R_GETQRCODEURL();
+            R_GETQRCODEURL res;
             bool bRes = PosBussiness.ISSUE(reqObj, out res, out msgInfo);
             if (bRes)
                 resObj = res;

@@ -60,7 +60,7 @@ namespace CYInterface_DZFP_LANVOVIO.Utils
                 {
                     ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(CheckValidationResult);
                 }
-                WebRequest request = (WebRequest)WebRequest.Create(new Uri(url));
+                WebRequest request = WebRequest.Create(new Uri(url));
 
                 request.Method = "POST";
                 request.ContentType = "application/json";
@@ -97,7 +97,7 @@ namespace CYInterface_DZFP_LANVOVIO.Utils
                     {
                         ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(CheckValidationResult);
                     }
-                    WebRequest request = (WebRequest)WebRequest.Create(new Uri(url));
+                    WebRequest request = WebRequest.Create(new Uri(url));
 
                     request.Method = "POST";
                     request.ContentType = "application/json";
