@@ -458,8 +458,6 @@ namespace CYInterface_DZFP_LANVOVIO.Bussiness
                 else if (res.InvoiceStatus.Equals("待开未过期"))
                 {
                     #region 待开发票作废
-                    req_PQueryInvoice.vendorNo = interfaceParam.Val1;
-                    reqStr = JsonHelper.ToJson(req_PQueryInvoice);
                     LogHelper.Info("待开发票作废reqStr:" + JsonHelper.ToJson(req_PQueryInvoice), "");
 
                     res_json = string.Empty;
